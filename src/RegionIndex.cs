@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Standard;
-using Lucene.Net.Analysis.Tokenattributes;
+using Lucene.Net.Analysis.TokenAttributes;
 using Lucene.Net.Index;
 using NCKO;
 
@@ -43,9 +43,7 @@ namespace NCIndex
                         foundsomething = true;
                         pcityid = id;
                     }
-                    // Adding the same pathstring on a second loop pass throws, so this works only
-                    // when RegionIDmeta holds at most one entry.
-                    dic.Add(pathstring, int.Parse(type));
+                    dic[pathstring] = int.Parse(type);
                 }
             }
             return foundsomething;
