@@ -34,12 +34,12 @@ namespace NCIndex
                           string dbg = null;
                           string bestString, bestID;
                           IndexManager.GetRegion(ref q, ref dbg, out bestID, out bestString);
-                          System.Data.DataSet result1 = new System.Data.DataSet();
-                          System.Data.DataTable dt1 = new System.Data.DataTable("address");
-                          dt1.Columns.Add("bestid"); dt1.Columns.Add("besttext"); dt1.Columns.Add("q"); dt1.Columns.Add("dbg");
-                          dt1.Rows.Add(new object[] { bestID, bestString, q, dbg });
-                          result1.Tables.Add(dt1);
-                          return result1;
+                          System.Data.DataSet regionResult = new System.Data.DataSet();
+                          System.Data.DataTable address = new System.Data.DataTable("address");
+                          address.Columns.Add("bestid"); address.Columns.Add("besttext"); address.Columns.Add("q"); address.Columns.Add("dbg");
+                          address.Rows.Add(new object[] { bestID, bestString, q, dbg });
+                          regionResult.Tables.Add(address);
+                          return regionResult;
                       case "search":
 
                           Dictionary<string, string> dict = new Dictionary<string, string>();
@@ -73,10 +73,10 @@ namespace NCIndex
                           q = param.Tables[0].Rows[0][1].ToString();
                           dbg = null;
                           IndexManager.GetRegion(ref q, ref dbg, out bestID, out bestString);
-                          dt1 = new System.Data.DataTable("address");
-                          dt1.Columns.Add("bestid"); dt1.Columns.Add("besttext"); dt1.Columns.Add("q"); dt1.Columns.Add("dbg");
-                          dt1.Rows.Add(new object[] { bestID, bestString, q, dbg });
-                         result.Tables.Add(dt1);
+                          address = new System.Data.DataTable("address");
+                          address.Columns.Add("bestid"); address.Columns.Add("besttext"); address.Columns.Add("q"); address.Columns.Add("dbg");
+                          address.Rows.Add(new object[] { bestID, bestString, q, dbg });
+                          result.Tables.Add(address);
                           return result;
 
                   }
